@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace QuaneBex
 {
@@ -24,6 +25,41 @@ namespace QuaneBex
 		private RequestMoveInternal requestMoveInternal;
 		private GetPageContentsInternal getPageContentsInternal;
 		private DOMReadyInternal domReadyInternal;
+
+		public unsafe WebViewListener()
+		{
+			Delegate[] internals =
+			{
+				beginNavigationInternal = OnBeginNavigation,
+				beginLoadingInternal = OnBeginLoading,
+				finishLoadingInternal = OnFinishLoading,
+				callbackInternal = OnCallback,
+				receiveTitleInternal = OnReceiveTitle,
+				changeTooltipInternal = OnChangeTooltip,
+				changeCursorInternal = OnChangeCursor,
+				changeKeyboardFocusInternal = OnChangeKeyboardFocus,
+				changeTargetURLInternal = OnChangeTargetURL,
+				openExternalLinkInternal = OnOpenExternalLink,
+				webViewCrashedInternal = OnWebViewCrashed,
+				pluginCrashedInternal = OnPluginCrashed,
+				requestMoveInternal = OnRequestMove,
+				getPageContentsInternal = OnGetPageContents,
+				domReadyInternal = OnDOMReady
+			};
+
+			webViewListener = (DelegatingWebViewListener*)Marshal.AllocHGlobal(sizeof(DelegatingWebViewListener));
+			IntPtr* pointers = (IntPtr*)webViewListener;
+			for (int i = 0; i < internals.Length; i++)
+				pointers[i] = Marshal.GetFunctionPointerForDelegate(internals[i]);
+		}
+
+		private unsafe void DeleteWebViewListener()
+		{
+			if (webViewListener != null)
+				Marshal.FreeHGlobal((IntPtr)webViewListener);
+
+			webViewListener = null;
+		}
 
 		private unsafe void OnBeginNavigation (std.NativeUrl* url, std.NativeString* frameName)
 		{
@@ -468,6 +504,31 @@ namespace QuaneBex
 		public unsafe WebView(Awesomium.WebView* webView)
 		{
 			this.webView = webView;
+		}
+
+		private unsafe void DeleteWebView()
+		{
+			if (webView != null)
+				NativeMethods.DestroyWebView(webView, 1u);
+
+			webView = null;
+			lastRenderBuffer?.Dispose();
+		}
+
+		public unsafe void SetListener(WebViewListener listener)
+		{
+			this.listener = listener;
+			NativeMethods.SetListener(webView, listener.ToNative());
+		}
+
+		/// <summary>
+		/// Renders the view's current image into the last RenderBuffer, which it returns.
+		/// </summary>
+		public unsafe RenderBuffer Render()
+		{
+			Awesomium.RenderBuffer* renderBuffer = NativeMethods.Render(webView);
+			lastRenderBuffer = lastRenderBuffer == null ? new RenderBuffer(renderBuffer) : lastRenderBuffer.ReplaceBuffer(renderBuffer);
+			return lastRenderBuffer;
 		}
 
 		internal unsafe Awesomium.WebView* ToNative()

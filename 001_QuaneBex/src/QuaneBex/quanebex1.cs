@@ -25,6 +25,14 @@ namespace QuaneBex
 			this.webCoreConfig = webCoreConfig;
 		}
 
+		/// <summary>
+		/// Makes a native config holding the engine's defaults.
+		/// </summary>
+		public unsafe WebCoreConfig()
+			: this(NativeMethods.CreateWebCoreConfig())
+		{
+		}
+
 		public unsafe void SetEnablePlugins(bool enablePlugins)
 		{
 			NativeMethods.SetEnablePlugins(webCoreConfig, enablePlugins);
@@ -82,6 +90,11 @@ namespace QuaneBex
 				NativeMethods.DestroyWebCore(webCore, 1u);
 
 			webCore = null;
+		}
+
+		private unsafe void Initialize(WebCoreConfig webCoreConfig)
+		{
+			webCore = NativeMethods.CreateWebCore(webCoreConfig.ToNative());
 		}
 
 		public WebCore(WebCoreConfig webCoreConfig)
