@@ -65,30 +65,6 @@ View *CreateWebView(Core *core, int width, int height)
 	return view;
 }
 
-static void FreeEvent(Event *event)
-{
-	for (int i = 0; i < event->count; i++)
-		free(event->texts[i].data);
-	free(event);
-}
-
-void DestroyWebView(View *view, unsigned flags)
-{
-	if (view->core)
-		for (View **link = &view->core->views; *link; link = &(*link)->next)
-			if (*link == view) { *link = view->next; break; }
-	while (view->first) {
-		Event *event = view->first;
-		view->first = event->next;
-		FreeEvent(event);
-	}
-	free(view->canvas);
-	if (flags & 1u)
-		free(view);
-}
-
-void SetListener(View *view, const Listener *listener) { view->listener = listener; }
-
 /* Calls the listener's function for the event; a url is passed as the text at its place. */
 static void Dispatch(const Listener *listener, Event *event)
 {
@@ -114,17 +90,38 @@ static void Dispatch(const Listener *listener, Event *event)
 	}
 }
 
-/* Delivers each view's events, in the order raised, to its listener; a view with none drops them. */
+/* Delivers the view's events, in the order raised, to its listener; with none they are dropped. */
+static void Deliver(View *view)
+{
+	while (view->first) {
+		Event *event = view->first;
+		view->first = event->next;
+		if (view->listener)
+			Dispatch(view->listener, event);
+		for (int i = 0; i < event->count; i++)
+			free(event->texts[i].data);
+		free(event);
+	}
+}
+
+void DestroyWebView(View *view, unsigned flags)
+{
+	if (view->core)
+		for (View **link = &view->core->views; *link; link = &(*link)->next)
+			if (*link == view) { *link = view->next; break; }
+	view->listener = NULL;
+	Deliver(view);
+	free(view->canvas);
+	if (flags & 1u)
+		free(view);
+}
+
+void SetListener(View *view, const Listener *listener) { view->listener = listener; }
+
 void Update(Core *core)
 {
 	for (View *view = core->views; view; view = view->next)
-		while (view->first) {
-			Event *event = view->first;
-			view->first = event->next;
-			if (view->listener)
-				Dispatch(view->listener, event);
-			FreeEvent(event);
-		}
+		Deliver(view);
 }
 
 RenderBuffer *Render(View *view)
