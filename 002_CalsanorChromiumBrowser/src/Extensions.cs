@@ -90,7 +90,8 @@ namespace Calsanor.ChromiumBrowser
 		public static KeyInfo ToKeyInfo(this KeyEventArgs e)
 		{
 			// The virtual key drives both the character lookup and the key code in the record.
-			int virtualKey = KeyInterop.VirtualKeyFromKey(e.Key);
+			// With Alt held or for F10, Key is Key.System and the real key is SystemKey.
+			int virtualKey = KeyInterop.VirtualKeyFromKey(e.Key == Key.System ? e.SystemKey : e.Key);
 
 			return new KeyInfo(virtualKey,
 			                   GetChar(virtualKey),
