@@ -10,7 +10,7 @@ public class CliextTests
 	{
 		var dictionary = new Dictionary<string, string> { ["a"] = "1", ["b"] = "2" };
 		DictionaryIterator it = null, end = null;
-		new DictionaryRange(dictionary).begin(ref it);
+		new DictionaryRange(dictionary).Begin(ref it);
 		new DictionaryRange(dictionary).End(ref end);
 
 		var seen = new List<KeyValuePair<string, string>>();
@@ -25,7 +25,7 @@ public class CliextTests
 	{
 		var empty = new DictionaryRange(new Dictionary<string, string>());
 		DictionaryIterator begin = null, end = null, other = null;
-		empty.begin(ref begin);
+		empty.Begin(ref begin);
 		empty.End(ref end);
 		new DictionaryRange(new Dictionary<string, string>()).End(ref other);
 

@@ -12,7 +12,7 @@ namespace cliext
 			_Mycont = _Right;
 		}
 
-		public void begin(ref DictionaryIterator result)
+		public void Begin(ref DictionaryIterator result)
 		{
 			// Begin advances the enumerator once; an empty dictionary yields the same
 			// null-enumerator state as End.
