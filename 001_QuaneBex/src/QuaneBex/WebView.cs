@@ -88,7 +88,7 @@ namespace QuaneBex
 			// index outruns the array.
 			for (uint i = 0; i < NativeMethods.GetArgCount(args); i++)
 			{
-				values[(int)i] = new JSValue(NativeMethods.GetArg(args, i));
+				values[i] = new JSValue(NativeMethods.GetArg(args, i));
 			}
 
 			// Handlers get the converted JSValue array in the order the engine supplied the
